@@ -509,8 +509,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 
 			var backLinks = new Dictionary<MapNode, List<MapNode>>();
 
+			// The same lists are handed to the nodes, where Aimo's retreat reads them.
 			foreach (var node in GameMap.Nodes)
-				backLinks[node] = new List<MapNode>();
+				backLinks[node] = node.BackLinks = new List<MapNode>();
 
 			foreach (var node in GameMap.Nodes)
 			{
