@@ -105,7 +105,10 @@ namespace UnityEngine
 
 		internal static void Register(MonoBehaviour behaviour)
 		{
-			behaviours.Add(behaviour);
+			// Kept in execution order, so frames need not sort them again.
+			int order = ExecutionOrder(behaviour);
+			int index = behaviours.FindLastIndex(other => ExecutionOrder(other) <= order) + 1;
+			behaviours.Insert(index, behaviour);
 			if (!loading) Enable(behaviour);
 		}
 
@@ -157,8 +160,9 @@ namespace UnityEngine
 			Send(behaviour, "OnEnable");
 		}
 
-		private static List<MonoBehaviour> Ordered() =>
-			behaviours.OrderBy(behaviour => behaviour.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
+		private static List<MonoBehaviour> Ordered() => behaviours.ToList();
+
+		private static int ExecutionOrder(MonoBehaviour behaviour) => behaviour.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
 
 		private static void Send(MonoBehaviour behaviour, string message) =>
 			behaviour.GetType().GetMethod(message, AnyInstance, Type.EmptyTypes)?.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, null, null);
