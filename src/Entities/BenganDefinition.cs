@@ -9,8 +9,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		[field: SerializeField] public AudioResource RunAudio { get; private set; }
 		[field: SerializeField] public AudioResource StealthAudio { get; private set; }
 		/// <summary>
-		/// Room names looked up in the map when a Bengan is constructed; despite the property names
-		/// these default to the near corridors.
+		/// Room names looked up in the map when a Bengan is constructed; they default to the near
+		/// corridors.
 		/// </summary>
 		[field: SerializeField] public string LeftCorridor { get; private set; } = "LeftCorridorNear";
 		[field: SerializeField] public string RightCorridor { get; private set; } = "RightCorridorNear";

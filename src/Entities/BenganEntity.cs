@@ -10,8 +10,8 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 
 		private bool isRunning;
 		private float stunTimer;
-		private readonly MapNode leftCorridorFar;
-		private readonly MapNode rightCorridorFar;
+		private readonly MapNode leftCorridor;
+		private readonly MapNode rightCorridor;
 		private MapNode selectedCorridor;
 
 		private float soundTimer;
@@ -28,11 +28,11 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		public BenganEntity(EntityDefinition definition, int threatLevel, MapNode startRoom, IGameContext context = null) : base(definition, threatLevel, startRoom, context)
 		{
 			// Retrieve specific locations from definition
-			var bengenDefinition = definition as BenganDefinition;
+			var benganDefinition = definition as BenganDefinition;
 			// Requires the definition to be a BenganDefinition and both corridor names to exist in
 			// the map.
-			leftCorridorFar = this.context.GameMap[bengenDefinition.LeftCorridor];
-			rightCorridorFar = this.context.GameMap[bengenDefinition.RightCorridor];
+			leftCorridor = this.context.GameMap[benganDefinition.LeftCorridor];
+			rightCorridor = this.context.GameMap[benganDefinition.RightCorridor];
 		}
 
 		public override void MoveAI()
@@ -67,7 +67,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 			if (currentStage == MAX_STAGE)
 			{
 				// Only choose corridor when he reaches step 3
-				selectedCorridor = UnityEngine.Random.value > 0.5f ? leftCorridorFar : rightCorridorFar;
+				selectedCorridor = UnityEngine.Random.value > 0.5f ? leftCorridor : rightCorridor;
 				ChangeRoom(selectedCorridor, true);
 
 				// Stage becomes 4 here, which MoveAI and Tick treat as the corridor stealth stage.
@@ -136,7 +136,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		{
 			isRunning = true;
 			stealthTimer = 0;
-			bool attackLeft = (selectedCorridor == leftCorridorFar);
+			bool attackLeft = (selectedCorridor == leftCorridor);
 
 			Debug.Log($"<color=red>FLUSH!</color> {Name} is coming from the {(attackLeft ? "LEFT" : "RIGHT")}!");
 
