@@ -23,7 +23,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		private const float MIN_STEALTH_TIME = 5f;
 		private const float NON_VISUAL_ARRIVE_TIME = 1.0f; // Time for non-visual attack to happen (warning time for the player to react)
 
-		public override bool ShouldTickContinously => true;
+		public override bool ShouldTickContinuously => true;
 
 		public BenganEntity(EntityDefinition definition, int threatLevel, MapNode startRoom, IGameContext context = null) : base(definition, threatLevel, startRoom, context)
 		{

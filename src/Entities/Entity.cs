@@ -68,7 +68,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		/// <summary>
 		/// When true, Tick is expected to be driven every frame instead of relying only on MoveAI.
 		/// </summary>
-		public virtual bool ShouldTickContinously => false;
+		public virtual bool ShouldTickContinuously => false;
 
 
 		public virtual void Tick() { }

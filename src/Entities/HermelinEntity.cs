@@ -27,7 +27,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Entities
 		public HermelinEntity(EntityDefinition definition, int threatLevel, MapNode startRoom, IGameContext context = null)
 			: base(definition, threatLevel, startRoom, context) { }
 
-		public override bool ShouldTickContinously => true;
+		public override bool ShouldTickContinuously => true;
 
 		/// <summary>
 		/// Empty so the shared movement loop never relocates it.

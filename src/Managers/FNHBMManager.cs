@@ -375,7 +375,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 
 			foreach (var entity in entities)
 			{
-				if (entity.ShouldTickContinously)
+				if (entity.ShouldTickContinuously)
 				{
 					entity.Tick();
 				}
