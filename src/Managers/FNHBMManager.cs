@@ -431,7 +431,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 
 		private void InitializeMap()
 		{
-			// 1. Create Nodes
+			// Create Nodes
 			var bedroom = new MapNode("Bedroom");
 
 			var bedroomDoorRight = new MapNode("BedroomDoorRight");
@@ -450,7 +450,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 			var kitchen = new MapNode("Kitchen");
 			var porch = new MapNode("FrontPorch");
 			var diningRoom = new MapNode("DiningRoom");
-			var Garage = new MapNode("Garage");
+			var garage = new MapNode("Garage");
 
 			// Door nodes lead only into the bedroom, and AddDoor gates that step on the matching
 			// door being open.
@@ -480,9 +480,9 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 			porch.ConnectOneWay(kitchen);
 
 			kitchen.Connect(diningRoom);
-			Garage.ConnectOneWay(kitchen);
+			garage.ConnectOneWay(kitchen);
 
-			GameMap.AddRange(bedroom, bedroomDoorRight, bedroomDoorLeft, leftC_Near, leftC_Far, rightC_Near, rightC_Far, livingRoom, hall, bath, mormorRoom, kitchen, porch, diningRoom, Garage);
+			GameMap.AddRange(bedroom, bedroomDoorRight, bedroomDoorLeft, leftC_Near, leftC_Far, rightC_Near, rightC_Far, livingRoom, hall, bath, mormorRoom, kitchen, porch, diningRoom, garage);
 		}
 		private void SpawnEntities()
 		{
