@@ -213,7 +213,7 @@ namespace ZenleVia.FiveNightsHosBengansMormor.Managers
 		private void SetBenganState(Action<string, bool> response, int state)
 		{
 			Entity bengan = entities.Find(e => e is BenganEntity);
-			UpdateEntityState(bengan as BenganEntity, state);
+			UpdateEntityState(bengan, state);
 		}
 
 		public IReadOnlyCollection<Entity> GetEntities()
